@@ -544,7 +544,7 @@ namespace PersistantRides
 			// The config must load before Setup, because the menu checkboxes copy these values at
 			// creation.
 			LoadIniFile("scripts//PersistentRides//PersistentRides.ini");
-			DirectoryInfo directoryInfo = new DirectoryInfo("scripts\\PersistentRides\\MyRides\\");
+			DirectoryInfo directoryInfo = new DirectoryInfo("scripts/PersistentRides/MyRides/");
 			FileInfo[] files = directoryInfo.GetFiles("*.ini");
 			// SavedVehicles receives the player's current vehicle, possibly null, once per file.
 			// That list holds live vehicles, while SavedVehiclesList holds the entries built from
@@ -923,13 +923,14 @@ namespace PersistantRides
 				Delete.Activated += delegate
 				{
 					// Delete removes the file and the entity, then drops the entry from the list.
-					// The submenu stays, renamed as deleted, with its remaining items still bound
-					// to the removed entry.
+					// The submenu stays, renamed as deleted and emptied of its items.
 					submenu1.Visible = false;
 					submenu1.Name = V.IniName + "_~r~(DELETED)~W~";
 					submenu1.Remove(Delete);
 					submenu1.Remove(TPVehicle);
 					submenu1.Remove(MechDeliver);
+					submenu1.Remove(MechWaypoint);
+					submenu1.Remove(SetVehiclePosition);
 					TaxiService.Visible = true;
 					File.Delete(V.SavePath);
 					if (V.SaveVeh != null)
@@ -1480,6 +1481,8 @@ namespace PersistantRides
 				submenu1.Remove(Delete);
 				submenu1.Remove(TPVehicle);
 				submenu1.Remove(MechDeliver);
+				submenu1.Remove(MechWaypoint);
+				submenu1.Remove(SetVehiclePosition);
 				File.Delete(V.SavePath);
 				if (V.SaveVeh != null)
 				{
@@ -2000,9 +2003,7 @@ namespace PersistantRides
 							else
 							{
 								savedVehicles.MechanicRerouteTimer = 0;
-								// Speed is computed from the player's distance to the marked
-								// point, not the car's.
-								Function.Call(Hash.TASK_VEHICLE_DRIVE_TO_COORD_LONGRANGE, savedVehicles.Mechanic, savedVehicles.SaveVeh, savedVehicles.MarkedPoint.X, savedVehicles.MarkedPoint.Y, savedVehicles.MarkedPoint.Z, GetDistance(Game.Player.Character.Position, savedVehicles.MarkedPoint) / 2f, 262196, 10f);
+								Function.Call(Hash.TASK_VEHICLE_DRIVE_TO_COORD_LONGRANGE, savedVehicles.Mechanic, savedVehicles.SaveVeh, savedVehicles.MarkedPoint.X, savedVehicles.MarkedPoint.Y, savedVehicles.MarkedPoint.Z, GetDistance(savedVehicles.SaveVeh.Position, savedVehicles.MarkedPoint) / 2f, 262196, 10f);
 							}
 						}
 						else if (savedVehicles.Mechanic.CurrentVehicle != null)
@@ -2209,22 +2210,22 @@ namespace PersistantRides
 				{
 					if (savedVehicles.SaveCarData.RightNeonOn)
 					{
-						savedVehicles.SaveVeh.Mods.NeonLightsColor = savedVehicles.SaveCarData.NeonColor;
+						savedVehicles.SaveVeh.Mods.NeonLightsColor = savedVehicles.SaveCarData.NeonColour;
 						Function.Call(Hash.SET_VEHICLE_NEON_LIGHT_ENABLED, savedVehicles.SaveVeh, 1, true);
 					}
 					if (savedVehicles.SaveCarData.LeftNeonOn)
 					{
-						savedVehicles.SaveVeh.Mods.NeonLightsColor = savedVehicles.SaveCarData.NeonColor;
+						savedVehicles.SaveVeh.Mods.NeonLightsColor = savedVehicles.SaveCarData.NeonColour;
 						Function.Call(Hash.SET_VEHICLE_NEON_LIGHT_ENABLED, savedVehicles.SaveVeh, 0, true);
 					}
 					if (savedVehicles.SaveCarData.BackNeonOn)
 					{
-						savedVehicles.SaveVeh.Mods.NeonLightsColor = savedVehicles.SaveCarData.NeonColor;
+						savedVehicles.SaveVeh.Mods.NeonLightsColor = savedVehicles.SaveCarData.NeonColour;
 						Function.Call(Hash.SET_VEHICLE_NEON_LIGHT_ENABLED, savedVehicles.SaveVeh, 3, true);
 					}
 					if (savedVehicles.SaveCarData.FrontNeonOn)
 					{
-						savedVehicles.SaveVeh.Mods.NeonLightsColor = savedVehicles.SaveCarData.NeonColor;
+						savedVehicles.SaveVeh.Mods.NeonLightsColor = savedVehicles.SaveCarData.NeonColour;
 						Function.Call(Hash.SET_VEHICLE_NEON_LIGHT_ENABLED, savedVehicles.SaveVeh, 2, true);
 					}
 					// Arms the change check in the per-vehicle block above, so a later exit or
@@ -2567,9 +2568,9 @@ namespace PersistantRides
 				Position = Pos;
 				Heading = H;
 				IniName = V.DisplayName + "_" + V.Mods.LicensePlate;
-				SavePath = "scripts\\PersistentRides\\MyRides\\" + V.DisplayName + "_" + V.Mods.LicensePlate + ".ini";
+				SavePath = "scripts/PersistentRides/MyRides/" + V.DisplayName + "_" + V.Mods.LicensePlate + ".ini";
 				PlateText = V.Mods.LicensePlate;
-				SaveCarData.LoadIniFile("scripts\\PersistentRides\\MyRides\\" + V.DisplayName + "_" + V.Mods.LicensePlate + ".ini");
+				SaveCarData.LoadIniFile("scripts/PersistentRides/MyRides/" + V.DisplayName + "_" + V.Mods.LicensePlate + ".ini");
 				VehHash = SaveCarData.SpawnHash;
 				// The hash of the fixed-up display name feeds the blip table; 0 is treated as
 				// unknown.
@@ -2624,7 +2625,7 @@ namespace PersistantRides
 				try
 				{
 					IniName = Name;
-					SavePath = "scripts\\PersistentRides\\MyRides\\" + Name;
+					SavePath = "scripts/PersistentRides/MyRides/" + Name;
 					SaveCarData.LoadIniFile(SavePath);
 					Owner = "None";
 					Owner = SaveCarData.Config.GetValue("OWNER", "OWNER", Owner);
