@@ -81,8 +81,7 @@ namespace GTA
 	public enum VehicleColor
 	{
 		MetallicBlack = 0,
-		MetallicRed = 27,
-		MetallicWhite = 111
+		MetallicRed = 27
 	}
 
 	public enum VehicleSeat
@@ -97,10 +96,7 @@ namespace GTA
 
 	public enum BlipColor
 	{
-		White = 0,
-		Red = 1,
-		Green = 2,
-		Blue = 3
+		White = 0
 	}
 
 	public enum PedHash
