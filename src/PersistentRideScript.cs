@@ -1072,8 +1072,7 @@ namespace PersistantRides
 		}
 
 		/// <summary>
-		/// Returns the stored index for a mod slot, or -1 for slots with no field. Trim is assigned
-		/// twice, so Trim returns SC.Blades and never SC.TrimId.
+		/// Returns the stored index for a mod slot, or -1 for slots with no field.
 		/// </summary>
 		public int GetModSaveCarId(VehicleModType Mod, SaveCar SC)
 		{
@@ -1248,7 +1247,7 @@ namespace PersistantRides
 			}
 			if (Mod == VehicleModType.Trim)
 			{
-				result = SC.Blades;
+				result = SC.TrimId;
 			}
 			return result;
 		}
@@ -1522,8 +1521,8 @@ namespace PersistantRides
 		{
 			// ModHelperState.MarkVehicleAsSwappedModel is a flag raised by the helper mod.
 			// LastSwappedCar is picked in the loop further down, during the tick in which the flag
-			// is seen, so the entry is rebound here on the following tick. The flag is cleared
-			// after handling so the rebind happens once.
+			// is seen, so the entry is rebound here on the following tick. The flag and the entry
+			// are cleared after handling so the rebind happens once.
 			if (ModHelperState.MarkVehicleAsSwappedModel == 1 && LastSwappedCar != null)
 			{
 				if (LastSwappedCar.Blip != null)
@@ -1541,6 +1540,7 @@ namespace PersistantRides
 				LastSwappedCar.Blip.Name = "PersistentRide : " + text;
 				LastSwappedCar.BlipName = "PersistentRide : " + text;
 				ModHelperState.MarkVehicleAsSwappedModel = 0;
+				LastSwappedCar = null;
 			}
 			// Request from the helper mod to persist a given vehicle. The vehicle's existing blip
 			// is removed first so the new entry's own blip does not appear twice.

@@ -263,11 +263,6 @@ namespace PersistantRides
 			get { return ModId(VehicleModType.Windows); }
 		}
 
-		public int Blades
-		{
-			get { return ModId(VehicleModType.Trim); }
-		}
-
 		/// <summary>
 		/// Loads the ride file into Config and reads every stored value; a missing key keeps the
 		/// current value.

@@ -192,15 +192,30 @@ namespace PersistentRides.Tests
 			ModHelperState.SaveVehicleAsPersistantRide = 1;
 			Run(100);
 			Assert.True(File.Exists(Rides + "ADDER_RIDE1.ini"));
-			ModHelperState.SwappedModel = car;
-			ModHelperState.MarkVehicleAsSwappedModel = 1;
-			StandIn.RunFrame();
-			Vehicle swapped = Spawn("banshee", "RIDE1");
-			car.Delete();
-			Run(100);
+			Vehicle swapped = Swap(car, "banshee", "RIDE1");
 			Assert.Equal(0, ModHelperState.MarkVehicleAsSwappedModel);
 			Assert.Same(swapped, Script.SavedVehiclesList[0].SaveVeh);
 			Assert.Equal("PersistentRide : BANSHEE_RIDE1", Assert.Single(World.GetAllBlips()).Name);
+			GoTo(100f, 300f);
+			Vehicle second = SaveRide("zentorno", "RIDE2");
+			Vehicle swappedAgain = Swap(second, "infernus", "RIDE2");
+			Assert.Same(swapped, Script.SavedVehiclesList[0].SaveVeh);
+			Assert.Same(swappedAgain, Script.SavedVehiclesList[1].SaveVeh);
+		}
+
+		/// <summary>
+		/// What the helper mod does on a model swap: marks the car, and a frame later puts the
+		/// player into a car of another model in its place.
+		/// </summary>
+		private static Vehicle Swap(Vehicle car, string model, string plate)
+		{
+			ModHelperState.SwappedModel = car;
+			ModHelperState.MarkVehicleAsSwappedModel = 1;
+			StandIn.RunFrame();
+			Vehicle swapped = Spawn(model, plate);
+			car.Delete();
+			Run(100);
+			return swapped;
 		}
 
 		[Fact]
