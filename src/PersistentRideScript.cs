@@ -778,11 +778,16 @@ namespace PersistantRides
 					if (GetDistance_VDIST2(GenerateSpawnPos(Game.Player.Character.Position, Nodetype.AnyRoad, sidewalk: false), Game.Player.Character.Position, "<", 50f))
 					{
 						Vector3 waypointPosition = World.WaypointPosition;
+						if (GetDistance_VDIST2(waypointPosition, new Vector3(0f, 0f, 0f), "<=", 10f))
+						{
+							UI.Notification.Show("No Waypoint set! Cannot Deliver Vehicle to your Waypoint");
+							return;
+						}
 						UI.Notification.Show("X Point : " + waypointPosition);
 						// The focus is moved to the waypoint so the world streams there. The loop
 						// exits as soon as the waypoint is more than 10 units from the origin, and
-						// the waypoint position is read only once, so usually the first pass ends
-						// it.
+						// the waypoint position is read only once, so the first pass ends it: with
+						// no waypoint set the position is the origin, which is refused above.
 						for (int i = 0; i < 1000; i++)
 						{
 							Function.Call(Hash.SET_FOCUS_POS_AND_VEL, waypointPosition.X, waypointPosition.Y, waypointPosition.Z, 0f, 0f, 0f);
@@ -834,8 +839,10 @@ namespace PersistantRides
 						{
 							V.Mechanic.SetIntoVehicle(V.SaveVeh, VehicleSeat.Driver);
 						}
-						// This dereferences SaveVeh without the null check used just above, so a
-						// failed spawn fails here.
+						else
+						{
+							return;
+						}
 						Function.Call(Hash.SET_FOCUS_POS_AND_VEL, V.SaveVeh.Position.X, V.SaveVeh.Position.Y, V.SaveVeh.Position.Z, 0f, 0f, 0f);
 						// The spawned car is snapped onto the nearest road node. A result within
 						// 10 units of the origin means node lookup failed, most likely because the
@@ -902,6 +909,10 @@ namespace PersistantRides
 								}
 								Wait(1);
 							}
+						}
+						else
+						{
+							return;
 						}
 						Function.Call(Hash.CLEAR_FOCUS);
 						UI.Notification.Show("~b~Persistent Rides~w~ : Delivering your " + V.SaveVeh.LocalizedName + " To your Location!");
@@ -1332,8 +1343,7 @@ namespace PersistantRides
 		}
 
 		/// <summary>
-		/// Builds the same submenu as SetupServices for an entry added at runtime. Here the
-		/// waypoint and location deliveries share the unchecked SaveVeh use after spawn.
+		/// Builds the same submenu as SetupServices for an entry added at runtime.
 		/// </summary>
 		public void AddVehicleToMenu(SavedVehicle V)
 		{
@@ -1350,6 +1360,11 @@ namespace PersistantRides
 				if (GetDistance_VDIST2(GenerateSpawnPos(Game.Player.Character.Position, Nodetype.AnyRoad, sidewalk: false), Game.Player.Character.Position, "<", 50f))
 				{
 					Vector3 waypointPosition = World.WaypointPosition;
+					if (GetDistance_VDIST2(waypointPosition, new Vector3(0f, 0f, 0f), "<=", 10f))
+					{
+						UI.Notification.Show("No Waypoint set! Cannot Deliver Vehicle to your Waypoint");
+						return;
+					}
 					UI.Notification.Show("X Point : " + waypointPosition);
 					for (int i = 0; i < 1000; i++)
 					{
@@ -1393,6 +1408,10 @@ namespace PersistantRides
 					if (V.SaveVeh != null)
 					{
 						V.Mechanic.SetIntoVehicle(V.SaveVeh, VehicleSeat.Driver);
+					}
+					else
+					{
+						return;
 					}
 					Function.Call(Hash.SET_FOCUS_POS_AND_VEL, V.SaveVeh.Position.X, V.SaveVeh.Position.Y, V.SaveVeh.Position.Z, 0f, 0f, 0f);
 					for (int k = 0; k < 1000; k++)
@@ -1442,6 +1461,10 @@ namespace PersistantRides
 					if (V.SaveVeh != null)
 					{
 						V.Mechanic.SetIntoVehicle(V.SaveVeh, VehicleSeat.Driver);
+					}
+					else
+					{
+						return;
 					}
 					Function.Call(Hash.SET_FOCUS_POS_AND_VEL, V.SaveVeh.Position.X, V.SaveVeh.Position.Y, V.SaveVeh.Position.Z, 0f, 0f, 0f);
 					for (int i = 0; i < 1000; i++)
@@ -1553,6 +1576,7 @@ namespace PersistantRides
 				SavedVehicles.Add(ModHelperState.VehicleAsPersistantRide);
 				SavedVehicle item = new SavedVehicle(ModHelperState.VehicleAsPersistantRide, ModHelperState.VehicleAsPersistantRide.Position, ModHelperState.VehicleAsPersistantRide.Heading);
 				SavedVehiclesList.Add(item);
+				AddVehicleToMenu(item);
 				ModHelperState.SaveVehicleAsPersistantRide = 0;
 			}
 			if (OnlySaveVehicleModTypesInLSC)
@@ -1659,7 +1683,7 @@ namespace PersistantRides
 					}
 					// Same as the save above, but only when OnlySaveVehicleModTypesInLSC is on and
 					// the player is inside a matched customisation interior.
-					if (OnlySaveVehicleModTypesInLSC && Game.GameTime >= LastVehicleCheckDelay && CheckSave(LastSavedVehicle) && InVehicleCustomizationInterior && !Game.Player.Character.CurrentVehicle.IsInAir && Game.Player.Character.CurrentVehicle.Driver == Game.Player.Character && !SavedVehicles.Contains(Game.Player.Character.CurrentVehicle) && !ModHelperState.SavedVehiclesInUse.Contains(Game.Player.Character.CurrentVehicle))
+					if (OnlySaveVehicleModTypesInLSC && Game.GameTime >= LastVehicleCheckDelay && CheckSave(LastSavedVehicle) && InVehicleCustomizationInterior && !ModHelperState.BusinessVehicles.Contains(Game.Player.Character.CurrentVehicle) && !Game.Player.Character.CurrentVehicle.IsInAir && Game.Player.Character.CurrentVehicle.Driver == Game.Player.Character && !SavedVehicles.Contains(Game.Player.Character.CurrentVehicle) && !ModHelperState.SavedVehiclesInUse.Contains(Game.Player.Character.CurrentVehicle))
 					{
 						UI.Notification.Show("~b~Persistent Rides~w~ : Modifications changed, Saving Vehicle : " + Game.Player.Character.CurrentVehicle.DisplayName);
 						SavedVehicles.Add(Game.Player.Character.CurrentVehicle);
@@ -2022,10 +2046,10 @@ namespace PersistantRides
 							savedVehicles.MechanicDeliveringVehicle = false;
 							savedVehicles.PlateText = savedVehicles.SaveVeh.Mods.LicensePlate;
 							savedVehicles.SaveCarData.LoadIniFile(savedVehicles.SavePath);
-							// This waypoint handover always rewrites mods, unlike the other
-							// handovers, which skip the rewrite under
-							// OnlySaveVehicleModTypesInLSC.
-							savedVehicles.SaveCarData.SaveWithoutDelete(savedVehicles.SaveVeh);
+							if (!OnlySaveVehicleModTypesInLSC)
+							{
+								savedVehicles.SaveCarData.SaveWithoutDelete(savedVehicles.SaveVeh);
+							}
 							if (Game.Player.Character.Model == PedHash.Trevor)
 							{
 								savedVehicles.Owner = "T";
@@ -2641,10 +2665,9 @@ namespace PersistantRides
 					Position = ToVector3(text);
 					string text2 = "";
 					text2 = SaveCarData.Config.GetValue("VehicleSavePosition", "HEADING", text2);
-					// The heading is parsed with the invariant culture, but it is written with the
-					// current culture through float.ToString, so a comma decimal locale can fail
-					// to read it back.
-					Heading = float.Parse(text2, CultureInfo.InvariantCulture);
+					// The heading is written with the current culture through float.ToString, so it
+					// is read back with the same culture.
+					Heading = float.Parse(text2, CultureInfo.CurrentCulture);
 					CreatedSavedVehBool = false;
 					Blip = World.CreateBlip(Position);
 					Blip.Sprite = BlipSprite.SportsCar;
