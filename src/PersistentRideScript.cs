@@ -1892,7 +1892,7 @@ namespace PersistantRides
 						flag = false;
 						savedVehicles.Position = savedVehicles.SaveVeh.Position;
 						savedVehicles.Heading = savedVehicles.SaveVeh.Heading;
-						if (!OnlySaveVehicleModTypesInLSC)
+						if (!OnlySaveVehicleModTypesInLSC || InVehicleCustomizationInterior)
 						{
 							savedVehicles.SaveCarData.SaveWithoutDelete(savedVehicles.SaveVeh);
 						}
@@ -2262,7 +2262,7 @@ namespace PersistantRides
 					{
 						savedVehicles.PlateText = savedVehicles.SaveVeh.Mods.LicensePlate;
 						savedVehicles.SaveCarData.LoadIniFile(savedVehicles.SavePath);
-						if (!OnlySaveVehicleModTypesInLSC)
+						if (!OnlySaveVehicleModTypesInLSC || InVehicleCustomizationInterior)
 						{
 							savedVehicles.SaveCarData.SaveWithoutDelete(savedVehicles.SaveVeh);
 						}

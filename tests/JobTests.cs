@@ -69,6 +69,9 @@ namespace PersistentRides.Tests
 			car.Position = new Vector3(-360f, -130f, 0f);
 			Run(100);
 			Assert.True(File.Exists(Rides + "ADDER_RIDE1.ini"));
+			car.Mods[VehicleModType.Hood].Index = 2;
+			Run(100);
+			Assert.Contains("Hood = 2", Ride("ADDER_RIDE1"));
 		}
 
 		[Fact]
