@@ -24,11 +24,11 @@ namespace PersistantRides
 
 		private NativeMenu mainMenu;
 
-		private NativeMenu Inventory;
+		private NativeMenu SettingsMenu;
 
-		private NativeMenu Bribes;
+		private NativeMenu UnusedItemsMenu;
 
-		private NativeMenu TaxiService;
+		private NativeMenu SavedVehiclesMenu;
 
 		private CustomiFruit ifruit;
 
@@ -607,12 +607,12 @@ namespace PersistantRides
 			// Interval 1 runs OnTick about every frame, which the blip updates and delivery timers
 			// rely on.
 			base.Interval = 1;
-			Inventory = new NativeMenu("~b~Persistent Rides~w~", "Main Settings");
-			mainMenu.AddSubMenu(Inventory);
-			modLemonUIObjectPool.Add(Inventory);
-			GLemonUIMenusNativeMenus.Add(Inventory);
+			SettingsMenu = new NativeMenu("~b~Persistent Rides~w~", "Main Settings");
+			mainMenu.AddSubMenu(SettingsMenu);
+			modLemonUIObjectPool.Add(SettingsMenu);
+			GLemonUIMenusNativeMenus.Add(SettingsMenu);
 			NativeCheckboxItem NoBlips = new NativeCheckboxItem("Use No Blips");
-			Inventory.Add(NoBlips);
+			SettingsMenu.Add(NoBlips);
 			NoBlips.Checked = UseNoBlips;
 			NoBlips.Activated += delegate
 			{
@@ -622,7 +622,7 @@ namespace PersistantRides
 				UI.Notification.Show("Use No Blips set to " + UseNoBlips);
 			};
 			NativeCheckboxItem UseCharColorO = new NativeCheckboxItem("Use Character Color");
-			Inventory.Add(UseCharColorO);
+			SettingsMenu.Add(UseCharColorO);
 			UseCharColorO.Checked = UseCharColor;
 			UseCharColorO.Activated += delegate
 			{
@@ -632,7 +632,7 @@ namespace PersistantRides
 				UI.Notification.Show("Use Character Colors set to " + UseCharColor);
 			};
 			NativeCheckboxItem PlayerOwnedVehicles = new NativeCheckboxItem("Player Owned Vehicles");
-			Inventory.Add(PlayerOwnedVehicles);
+			SettingsMenu.Add(PlayerOwnedVehicles);
 			PlayerOwnedVehicles.Checked = UsePlayerOwnedVehicles;
 			PlayerOwnedVehicles.Activated += delegate
 			{
@@ -642,7 +642,7 @@ namespace PersistantRides
 				UI.Notification.Show("Use Player Owned Vehicles set to " + UsePlayerOwnedVehicles);
 			};
 			NativeCheckboxItem SpecBlips = new NativeCheckboxItem("Use Specific Blips");
-			Inventory.Add(SpecBlips);
+			SettingsMenu.Add(SpecBlips);
 			SpecBlips.Checked = UseSpecificBlip;
 			SpecBlips.Activated += delegate
 			{
@@ -652,7 +652,7 @@ namespace PersistantRides
 				UI.Notification.Show("Use Specific Blips set to " + UseSpecificBlip);
 			};
 			NativeCheckboxItem OnlySaveAtLSC = new NativeCheckboxItem("Only Save Mods At LSC");
-			Inventory.Add(OnlySaveAtLSC);
+			SettingsMenu.Add(OnlySaveAtLSC);
 			OnlySaveAtLSC.Checked = OnlySaveVehicleModTypesInLSC;
 			OnlySaveAtLSC.Activated += delegate
 			{
@@ -661,12 +661,12 @@ namespace PersistantRides
 				Config.Save();
 				UI.Notification.Show("Only Save Vehicle Mods In LSC set to " + OnlySaveVehicleModTypesInLSC);
 			};
-			TaxiService = new NativeMenu("~b~Persistent Rides~w~", "Saved Vehicles");
-			mainMenu.AddSubMenu(TaxiService);
-			modLemonUIObjectPool.Add(TaxiService);
-			GLemonUIMenusNativeMenus.Add(TaxiService);
-			// Bribes is created but not registered in the pool or any menu.
-			Bribes = new NativeMenu("~b~Persistent Rides~w~", "Unused Items");
+			SavedVehiclesMenu = new NativeMenu("~b~Persistent Rides~w~", "Saved Vehicles");
+			mainMenu.AddSubMenu(SavedVehiclesMenu);
+			modLemonUIObjectPool.Add(SavedVehiclesMenu);
+			GLemonUIMenusNativeMenus.Add(SavedVehiclesMenu);
+			// UnusedItemsMenu is created but not registered in the pool or any menu.
+			UnusedItemsMenu = new NativeMenu("~b~Persistent Rides~w~", "Unused Items");
 			SetupServices();
 			for (int num = 0; num < GLemonUIMenusNativeMenus.Count(); num++)
 			{
@@ -764,7 +764,7 @@ namespace PersistantRides
 			foreach (SavedVehicle V in SavedVehiclesList)
 			{
 				NativeMenu submenu1 = new NativeMenu("~b~Persistent Rides~w~", V.IniName ?? "");
-				TaxiService.AddSubMenu(submenu1);
+				SavedVehiclesMenu.AddSubMenu(submenu1);
 				modLemonUIObjectPool.Add(submenu1);
 				GLemonUIMenusNativeMenus.Add(submenu1);
 				NativeItem MechDeliver = new NativeItem("Mechanic Deliver Vehicle");
@@ -942,7 +942,7 @@ namespace PersistantRides
 					submenu1.Remove(MechDeliver);
 					submenu1.Remove(MechWaypoint);
 					submenu1.Remove(SetVehiclePosition);
-					TaxiService.Visible = true;
+					SavedVehiclesMenu.Visible = true;
 					File.Delete(V.SavePath);
 					if (V.SaveVeh != null)
 					{
@@ -1348,7 +1348,7 @@ namespace PersistantRides
 		public void AddVehicleToMenu(SavedVehicle V)
 		{
 			NativeMenu submenu1 = new NativeMenu("~b~Persistent Rides~w~", V.IniName ?? "");
-			TaxiService.AddSubMenu(submenu1);
+			SavedVehiclesMenu.AddSubMenu(submenu1);
 			modLemonUIObjectPool.Add(submenu1);
 			GLemonUIMenusNativeMenus.Add(submenu1);
 			NativeItem MechDeliver = new NativeItem("Mechanic Deliver Vehicle");
@@ -1498,7 +1498,7 @@ namespace PersistantRides
 			Delete.Activated += delegate
 			{
 				submenu1.Visible = false;
-				TaxiService.Visible = true;
+				SavedVehiclesMenu.Visible = true;
 				submenu1.Name = V.IniName + "_~r~(DELETED)~W~";
 				submenu1.Remove(Delete);
 				submenu1.Remove(TPVehicle);
