@@ -684,37 +684,37 @@ namespace PersistantRides
 		public static Vector3 GenerateSpawnPos(Vector3 desiredPos, Nodetype roadtype, bool sidewalk)
 		{
 			Vector3 result = Vector3.Zero;
-			bool flag = false;
+			bool offroad = false;
 			OutputArgument outputArgument = new OutputArgument();
-			int num = 1;
-			int num2 = 0;
+			int nth = 1;
+			int nodeFlags = 0;
 			if (roadtype == Nodetype.AnyRoad)
 			{
-				num2 = 1;
+				nodeFlags = 1;
 			}
 			if (roadtype == Nodetype.Road)
 			{
-				num2 = 0;
+				nodeFlags = 0;
 			}
 			if (roadtype == Nodetype.Offroad)
 			{
-				num2 = 1;
-				flag = true;
+				nodeFlags = 1;
+				offroad = true;
 			}
 			if (roadtype == Nodetype.Water)
 			{
-				num2 = 3;
+				nodeFlags = 3;
 			}
-			int arg = Function.Call<int>(Hash.GET_NTH_CLOSEST_VEHICLE_NODE_ID, desiredPos.X, desiredPos.Y, desiredPos.Z, num, num2, 300f, 300f);
-			if (flag)
+			int nodeId = Function.Call<int>(Hash.GET_NTH_CLOSEST_VEHICLE_NODE_ID, desiredPos.X, desiredPos.Y, desiredPos.Z, nth, nodeFlags, 300f, 300f);
+			if (offroad)
 			{
-				while (!Function.Call<bool>(Hash.GET_VEHICLE_NODE_IS_SWITCHED_OFF, arg) && num < 500)
+				while (!Function.Call<bool>(Hash.GET_VEHICLE_NODE_IS_SWITCHED_OFF, nodeId) && nth < 500)
 				{
-					num++;
-					arg = Function.Call<int>(Hash.GET_NTH_CLOSEST_VEHICLE_NODE_ID, desiredPos.X, desiredPos.Y, desiredPos.Z, num, num2, 300f, 300f);
+					nth++;
+					nodeId = Function.Call<int>(Hash.GET_NTH_CLOSEST_VEHICLE_NODE_ID, desiredPos.X, desiredPos.Y, desiredPos.Z, nth, nodeFlags, 300f, 300f);
 				}
 			}
-			Function.Call(Hash.GET_VEHICLE_NODE_POSITION, arg, outputArgument);
+			Function.Call(Hash.GET_VEHICLE_NODE_POSITION, nodeId, outputArgument);
 			result = outputArgument.GetResult<Vector3>();
 			if (sidewalk)
 			{
@@ -1009,46 +1009,46 @@ namespace PersistantRides
 		/// <summary>
 		/// Euclidean distance: the square root of VDIST2, the squared distance.
 		/// </summary>
-		public static float GetDistance(Vector3 _1, Vector3 _2)
+		public static float GetDistance(Vector3 position1, Vector3 position2)
 		{
-			var result = Function.Call<float>(Hash.VDIST2, _1.X, _1.Y, _1.Z, _2.X, _2.Y, _2.Z);
+			var result = Function.Call<float>(Hash.VDIST2, position1.X, position1.Y, position1.Z, position2.X, position2.Y, position2.Z);
 			result = (float)Math.Sqrt(result);
-			return (float)result;
+			return result;
 		}
 
 		/// <summary>
 		/// Compares the squared distance against Radius squared to avoid a square root. For
 		/// example, Radius 50 compares against 2500. An unknown Sign string always yields false.
 		/// </summary>
-		public static bool GetDistance_VDIST2(Vector3 _1, Vector3 _2, string Sign, float Radius)
+		public static bool GetDistance_VDIST2(Vector3 position1, Vector3 position2, string Sign, float Radius)
 		{
 			bool result = false;
-			float num = Radius * Radius;
-			float num2 = Function.Call<float>(Hash.VDIST2, _1.X, _1.Y, _1.Z, _2.X, _2.Y, _2.Z);
+			float radiusSquared = Radius * Radius;
+			float distanceSquared = Function.Call<float>(Hash.VDIST2, position1.X, position1.Y, position1.Z, position2.X, position2.Y, position2.Z);
 			if (Sign.Equals("<="))
 			{
-				if (num2 <= num)
+				if (distanceSquared <= radiusSquared)
 				{
 					result = true;
 				}
 			}
 			if (Sign.Equals("<"))
 			{
-				if (num2 < num)
+				if (distanceSquared < radiusSquared)
 				{
 					result = true;
 				}
 			}
 			if (Sign.Equals(">="))
 			{
-				if (num2 >= num)
+				if (distanceSquared >= radiusSquared)
 				{
 					result = true;
 				}
 			}
 			if (Sign.Equals(">"))
 			{
-				if (num2 > num)
+				if (distanceSquared > radiusSquared)
 				{
 					result = true;
 				}
