@@ -668,10 +668,9 @@ namespace PersistantRides
 			// UnusedItemsMenu is created but not registered in the pool or any menu.
 			UnusedItemsMenu = new NativeMenu("~b~Persistent Rides~w~", "Unused Items");
 			SetupServices();
-			for (int num = 0; num < GLemonUIMenusNativeMenus.Count(); num++)
+			for (int i = 0; i < GLemonUIMenusNativeMenus.Count; i++)
 			{
-				NativeMenu nativeMenu = GLemonUIMenusNativeMenus[num];
-				SetBanner(nativeMenu);
+				SetBanner(GLemonUIMenusNativeMenus[i]);
 			}
 		}
 
@@ -1532,10 +1531,10 @@ namespace PersistantRides
 		public void DisplayHelpTextThisFrame(string helpText, int Shape)
 		{
 			Function.Call(Hash.BEGIN_TEXT_COMMAND_DISPLAY_HELP, "CELL_EMAIL_BCON");
-			int num = 99;
-			for (int i = 0; i < helpText.Length; i += num)
+			int chunkLength = 99;
+			for (int i = 0; i < helpText.Length; i += chunkLength)
 			{
-				Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, helpText.Substring(i, Math.Min(num, helpText.Length - i)));
+				Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, helpText.Substring(i, Math.Min(chunkLength, helpText.Length - i)));
 			}
 			Function.Call(Hash.END_TEXT_COMMAND_DISPLAY_HELP, 0, 0, 0, Shape);
 		}
@@ -1558,10 +1557,9 @@ namespace PersistantRides
 				LastSwappedCar.Blip.Sprite = BlipSprite.SportsCar;
 				LastSwappedCar.Blip.Scale = 0.75f;
 				LastSwappedCar.Blip.IsShortRange = true;
-				string text = "";
-				text = (currentVehicle.DisplayName + "_" + currentVehicle.Mods.LicensePlate).ToString();
-				LastSwappedCar.Blip.Name = "PersistentRide : " + text;
-				LastSwappedCar.BlipName = "PersistentRide : " + text;
+				string rideName = currentVehicle.DisplayName + "_" + currentVehicle.Mods.LicensePlate;
+				LastSwappedCar.Blip.Name = "PersistentRide : " + rideName;
+				LastSwappedCar.BlipName = "PersistentRide : " + rideName;
 				ModHelperState.MarkVehicleAsSwappedModel = 0;
 				LastSwappedCar = null;
 			}
@@ -1582,10 +1580,10 @@ namespace PersistantRides
 			if (OnlySaveVehicleModTypesInLSC)
 			{
 				Vector3 position = Game.Player.Character.Position;
-				int num = Function.Call<int>(Hash.GET_INTERIOR_AT_COORDS, position.X, position.Y, position.Z);
+				int interiorId = Function.Call<int>(Hash.GET_INTERIOR_AT_COORDS, position.X, position.Y, position.Z);
 				// Interior id 0 means the player is outside any interior, which clears the in-shop
 				// flag. Being in any other non-matching interior leaves the flag as it was.
-				if (num == 0)
+				if (interiorId == 0)
 				{
 					InVehicleCustomizationInterior = false;
 				}
@@ -1594,7 +1592,7 @@ namespace PersistantRides
 					// The native hash taken from the player's ped must return non-zero before the
 					// interior counts as a customisation interior. MarkedOutside is never set in
 					// this class, so the flag does not gate here.
-					if (LSCustomsInteriorId == num && !MarkedOutside && Function.Call<int>((Hash)0x47C2A06D4F5F424B, Game.Player.Character) != 0)
+					if (LSCustomsInteriorId == interiorId && !MarkedOutside && Function.Call<int>((Hash)0x47C2A06D4F5F424B, Game.Player.Character) != 0)
 					{
 						InVehicleCustomizationInterior = true;
 					}
@@ -1618,12 +1616,12 @@ namespace PersistantRides
 				{
 					// Starting distance for the nearest-shop search; any shop nearer than 9999
 					// units replaces it.
-					float num2 = 9999f;
+					float nearestDistance = 9999f;
 					foreach (Vector3 customizeVehicleInterior in CustomizeVehicleInterior)
 					{
-						if (World.GetDistance(Game.Player.Character.Position, customizeVehicleInterior) < num2)
+						if (World.GetDistance(Game.Player.Character.Position, customizeVehicleInterior) < nearestDistance)
 						{
-							num2 = World.GetDistance(Game.Player.Character.Position, customizeVehicleInterior);
+							nearestDistance = World.GetDistance(Game.Player.Character.Position, customizeVehicleInterior);
 							NearestCustomization = customizeVehicleInterior;
 						}
 					}
@@ -2613,10 +2611,9 @@ namespace PersistantRides
 				Blip.Sprite = BlipSprite.SportsCar;
 				Blip.Scale = 0.75f;
 				Blip.IsShortRange = true;
-				string text = "";
-				text = (V.DisplayName + "_" + V.Mods.LicensePlate).ToString();
-				Blip.Name = "PersistentRide : " + text;
-				BlipName = "PersistentRide : " + text;
+				string rideName = V.DisplayName + "_" + V.Mods.LicensePlate;
+				Blip.Name = "PersistentRide : " + rideName;
+				BlipName = "PersistentRide : " + rideName;
 			}
 
 			/// <summary>
@@ -2660,24 +2657,20 @@ namespace PersistantRides
 					{
 						BlipID = 523;
 					}
-					string text = "";
-					text = SaveCarData.Config.GetValue("VehicleSavePosition", "POSITION", text);
-					Position = ToVector3(text);
-					string text2 = "";
-					text2 = SaveCarData.Config.GetValue("VehicleSavePosition", "HEADING", text2);
+					string positionText = SaveCarData.Config.GetValue("VehicleSavePosition", "POSITION", "");
+					Position = ToVector3(positionText);
+					string headingText = SaveCarData.Config.GetValue("VehicleSavePosition", "HEADING", "");
 					// The heading is written with the current culture through float.ToString, so it
 					// is read back with the same culture.
-					Heading = float.Parse(text2, CultureInfo.CurrentCulture);
+					Heading = float.Parse(headingText, CultureInfo.CurrentCulture);
 					CreatedSavedVehBool = false;
 					Blip = World.CreateBlip(Position);
 					Blip.Sprite = BlipSprite.SportsCar;
 					Blip.Scale = 0.75f;
 					Blip.IsShortRange = true;
-					string text3 = "";
-					text3 = Name;
-					text3 = text3.Replace(".ini", "");
-					Blip.Name = "PersistentRide : " + text3;
-					BlipName = "PersistentRide : " + text3;
+					string rideName = Name.Replace(".ini", "");
+					Blip.Name = "PersistentRide : " + rideName;
+					BlipName = "PersistentRide : " + rideName;
 				}
 				catch
 				{
