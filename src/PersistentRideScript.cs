@@ -2350,23 +2350,18 @@ namespace PersistantRides
 			public void CreateSavedVeh()
 			{
 				SaveCarData.LoadIniFile(SavePath);
-				long num = 0L;
-				num = SaveCarData.Config.GetValue("CONFIGURATIONS", "VEHICLENAMEHASH", num);
-				long num2 = 0L;
-				num2 = SaveCarData.Config.GetValue("CONFIGURATIONS", "VEHICLEHASH", num);
-				string text = "";
-				text = SaveCarData.Config.GetValue("CONFIGURATIONS", "VEHICLENAMEHASH", text);
-				string text2 = "";
-				text2 = SaveCarData.Config.GetValue("CONFIGURATIONS", "VEHICLENAME", text2);
-				int result = Function.Call<int>(Hash.GET_HASH_KEY, text2);
-				Model model = RequestModel(num);
-				Model p = RequestModel(text);
-				Model p2 = RequestModel(num2);
-				Model p3 = RequestModel(result);
-				VehHash = num;
-				if (model.IsValid)
+				long vehicleNameHash = SaveCarData.Config.GetValue("CONFIGURATIONS", "VEHICLENAMEHASH", 0L);
+				long vehicleHash = SaveCarData.Config.GetValue("CONFIGURATIONS", "VEHICLEHASH", vehicleNameHash);
+				string vehicleNameHashText = SaveCarData.Config.GetValue("CONFIGURATIONS", "VEHICLENAMEHASH", "");
+				string vehicleName = SaveCarData.Config.GetValue("CONFIGURATIONS", "VEHICLENAME", "");
+				Model nameHashModel = RequestModel(vehicleNameHash);
+				Model nameHashTextModel = RequestModel(vehicleNameHashText);
+				Model hashModel = RequestModel(vehicleHash);
+				Model nameModel = RequestModel(Function.Call<int>(Hash.GET_HASH_KEY, vehicleName));
+				VehHash = vehicleNameHash;
+				if (nameHashModel.IsValid)
 				{
-					SaveVeh = World.CreateVehicle(model, Position, Heading);
+					SaveVeh = World.CreateVehicle(nameHashModel, Position, Heading);
 					if (SaveVeh != null)
 					{
 						SaveCarData.Load(SaveVeh);
@@ -2378,43 +2373,9 @@ namespace PersistantRides
 						UI.Notification.Show("~b~Persistent Rides~w~ Could not load vehicle modifications");
 					}
 				}
-				else if (p.IsValid)
+				else if (nameHashTextModel.IsValid)
 				{
-					if (p.IsValid)
-					{
-						SaveVeh = World.CreateVehicle(p, Position, Heading);
-						if (SaveVeh != null)
-						{
-							SaveCarData.Load(SaveVeh);
-							Owner = "None";
-							Owner = SaveCarData.Config.GetValue("OWNER", "OWNER", Owner);
-						}
-						else
-						{
-							UI.Notification.Show("~b~Persistent Rides~w~ Could not load vehicle modifications");
-						}
-					}
-				}
-				else if (p2.IsValid)
-				{
-					if (p2.IsValid)
-					{
-						SaveVeh = World.CreateVehicle(p2, Position, Heading);
-						if (SaveVeh != null)
-						{
-							SaveCarData.Load(SaveVeh);
-							Owner = "None";
-							Owner = SaveCarData.Config.GetValue("OWNER", "OWNER", Owner);
-						}
-						else
-						{
-							UI.Notification.Show("~b~Persistent Rides~w~ Could not load vehicle modifications");
-						}
-					}
-				}
-				else if (p3.IsValid && p3.IsValid)
-				{
-					SaveVeh = World.CreateVehicle(p3, Position, Heading);
+					SaveVeh = World.CreateVehicle(nameHashTextModel, Position, Heading);
 					if (SaveVeh != null)
 					{
 						SaveCarData.Load(SaveVeh);
@@ -2426,7 +2387,35 @@ namespace PersistantRides
 						UI.Notification.Show("~b~Persistent Rides~w~ Could not load vehicle modifications");
 					}
 				}
-				if (!model.IsValid && !p.IsValid && !p2.IsValid && !p3.IsValid)
+				else if (hashModel.IsValid)
+				{
+					SaveVeh = World.CreateVehicle(hashModel, Position, Heading);
+					if (SaveVeh != null)
+					{
+						SaveCarData.Load(SaveVeh);
+						Owner = "None";
+						Owner = SaveCarData.Config.GetValue("OWNER", "OWNER", Owner);
+					}
+					else
+					{
+						UI.Notification.Show("~b~Persistent Rides~w~ Could not load vehicle modifications");
+					}
+				}
+				else if (nameModel.IsValid)
+				{
+					SaveVeh = World.CreateVehicle(nameModel, Position, Heading);
+					if (SaveVeh != null)
+					{
+						SaveCarData.Load(SaveVeh);
+						Owner = "None";
+						Owner = SaveCarData.Config.GetValue("OWNER", "OWNER", Owner);
+					}
+					else
+					{
+						UI.Notification.Show("~b~Persistent Rides~w~ Could not load vehicle modifications");
+					}
+				}
+				if (!nameHashModel.IsValid && !nameHashTextModel.IsValid && !hashModel.IsValid && !nameModel.IsValid)
 				{
 					UI.Notification.Show("~b~Persistent Rides~w~ Could not load vehicle");
 				}
