@@ -809,7 +809,7 @@ namespace PersistantRides
 								Function.Call(Hash.SET_FOCUS_POS_AND_VEL, V.MarkedPoint.X, V.MarkedPoint.Y, j, 0f, 0f, 0f);
 								continue;
 							}
-							if (!(V.MarkedPoint.Z == 0f))
+							if (V.MarkedPoint.Z != 0f)
 							{
 								break;
 							}
@@ -979,28 +979,24 @@ namespace PersistantRides
 		/// </summary>
 		private void OnShutdown(object sender, EventArgs e)
 		{
-			bool flag = true;
-			if (flag)
+			Function.Call(Hash.CLEAR_FOCUS);
+			foreach (SavedVehicle savedVehicles in SavedVehiclesList)
 			{
-				Function.Call(Hash.CLEAR_FOCUS);
-				foreach (SavedVehicle savedVehicles in SavedVehiclesList)
+				if (savedVehicles.Mechanic != null)
 				{
-					if (savedVehicles.Mechanic != null)
-					{
-						savedVehicles.Mechanic.Delete();
-					}
-					if (savedVehicles.Blip != null)
-					{
-						savedVehicles.Blip.Delete();
-					}
-					if (!(savedVehicles.SaveVeh != null))
-					{
-						continue;
-					}
-					if (Game.Player.Character.CurrentVehicle != savedVehicles.SaveVeh)
-					{
-						savedVehicles.SaveVeh.Delete();
-					}
+					savedVehicles.Mechanic.Delete();
+				}
+				if (savedVehicles.Blip != null)
+				{
+					savedVehicles.Blip.Delete();
+				}
+				if (savedVehicles.SaveVeh == null)
+				{
+					continue;
+				}
+				if (Game.Player.Character.CurrentVehicle != savedVehicles.SaveVeh)
+				{
+					savedVehicles.SaveVeh.Delete();
 				}
 			}
 		}
@@ -1268,68 +1264,68 @@ namespace PersistantRides
 		/// </summary>
 		public bool CheckSave(SavedVehicle X)
 		{
-			bool flag = false;
+			bool changed = false;
 			if (X.SaveVeh.Mods[VehicleToggleModType.Turbo].IsInstalled != X.SaveCarData.TurboActive)
 			{
-				flag = true;
+				changed = true;
 			}
 			if (X.SaveVeh.Mods[VehicleToggleModType.XenonHeadlights].IsInstalled != X.SaveCarData.HasXenonLights)
 			{
-				flag = true;
+				changed = true;
 			}
 			if (Function.Call<int>(Hash.GET_VEHICLE_XENON_LIGHT_COLOR_INDEX, X.SaveVeh) != X.SaveCarData.LightColor)
 			{
-				flag = true;
+				changed = true;
 			}
 			if (X.SaveVeh.Mods.IsNeonLightsOn(VehicleNeonLight.Right) != X.SaveCarData.RightNeonOn)
 			{
-				flag = true;
+				changed = true;
 			}
 			if (X.SaveVeh.Mods.IsNeonLightsOn(VehicleNeonLight.Left) != X.SaveCarData.LeftNeonOn)
 			{
-				flag = true;
+				changed = true;
 			}
 			if (X.SaveVeh.Mods.IsNeonLightsOn(VehicleNeonLight.Back) != X.SaveCarData.BackNeonOn)
 			{
-				flag = true;
+				changed = true;
 			}
 			if (X.SaveVeh.Mods.IsNeonLightsOn(VehicleNeonLight.Front) != X.SaveCarData.FrontNeonOn)
 			{
-				flag = true;
+				changed = true;
 			}
 			if (X.SaveVeh.Mods.NeonLightsColor != X.SaveCarData.NeonColour)
 			{
-				flag = true;
+				changed = true;
 			}
 			if (X.SaveVeh.Mods.PrimaryColor != X.SaveCarData.PrimaryColor)
 			{
-				flag = true;
+				changed = true;
 			}
 			if (X.SaveVeh.Mods.PearlescentColor != X.SaveCarData.PearlCent)
 			{
-				flag = true;
+				changed = true;
 			}
 			if (X.SaveVeh.Mods.SecondaryColor != X.SaveCarData.SecondaryColor)
 			{
-				flag = true;
+				changed = true;
 			}
 			if (X.SaveVeh.Mods.DashboardColor != X.SaveCarData.DashBoardColour)
 			{
-				flag = true;
+				changed = true;
 			}
 			if (X.SaveVeh.Mods.TrimColor != X.SaveCarData.TrimColor)
 			{
-				flag = true;
+				changed = true;
 			}
 			if (X.SaveVeh.Mods.RimColor != X.SaveCarData.Wheelcolour)
 			{
-				flag = true;
+				changed = true;
 			}
-			if (X.SaveVeh != Game.Player.Character.CurrentVehicle || flag || !(X.SaveVeh.Mods[VehicleModType.Spoilers].Index == GetModSaveCarId(VehicleModType.Spoilers, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.FrontBumper].Index == GetModSaveCarId(VehicleModType.FrontBumper, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.RearBumper].Index == GetModSaveCarId(VehicleModType.RearBumper, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.SideSkirt].Index == GetModSaveCarId(VehicleModType.SideSkirt, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Exhaust].Index == GetModSaveCarId(VehicleModType.Exhaust, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Frame].Index == GetModSaveCarId(VehicleModType.Frame, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Grille].Index == GetModSaveCarId(VehicleModType.Grille, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Hood].Index == GetModSaveCarId(VehicleModType.Hood, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Fender].Index == GetModSaveCarId(VehicleModType.Fender, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.RightFender].Index == GetModSaveCarId(VehicleModType.RightFender, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Roof].Index == GetModSaveCarId(VehicleModType.Roof, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Engine].Index == GetModSaveCarId(VehicleModType.Engine, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Brakes].Index == GetModSaveCarId(VehicleModType.Brakes, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Transmission].Index == GetModSaveCarId(VehicleModType.Transmission, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Horns].Index == GetModSaveCarId(VehicleModType.Horns, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Suspension].Index == GetModSaveCarId(VehicleModType.Suspension, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Armor].Index == GetModSaveCarId(VehicleModType.Armor, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.FrontWheel].Index == GetModSaveCarId(VehicleModType.FrontWheel, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.RearWheel].Index == GetModSaveCarId(VehicleModType.RearWheel, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.PlateHolder].Index == GetModSaveCarId(VehicleModType.PlateHolder, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.VanityPlates].Index == GetModSaveCarId(VehicleModType.VanityPlates, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.TrimDesign].Index == GetModSaveCarId(VehicleModType.TrimDesign, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Ornaments].Index == GetModSaveCarId(VehicleModType.Ornaments, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Dashboard].Index == GetModSaveCarId(VehicleModType.Dashboard, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.DialDesign].Index == GetModSaveCarId(VehicleModType.DialDesign, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.DoorSpeakers].Index == GetModSaveCarId(VehicleModType.DoorSpeakers, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Seats].Index == GetModSaveCarId(VehicleModType.Seats, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.SteeringWheels].Index == GetModSaveCarId(VehicleModType.SteeringWheels, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.ColumnShifterLevers].Index == GetModSaveCarId(VehicleModType.ColumnShifterLevers, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Plaques].Index == GetModSaveCarId(VehicleModType.Plaques, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Speakers].Index == GetModSaveCarId(VehicleModType.Speakers, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Trunk].Index == GetModSaveCarId(VehicleModType.Trunk, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Hydraulics].Index == GetModSaveCarId(VehicleModType.Hydraulics, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.EngineBlock].Index == GetModSaveCarId(VehicleModType.EngineBlock, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.AirFilter].Index == GetModSaveCarId(VehicleModType.AirFilter, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Struts].Index == GetModSaveCarId(VehicleModType.Struts, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.ArchCover].Index == GetModSaveCarId(VehicleModType.ArchCover, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Aerials].Index == GetModSaveCarId(VehicleModType.Aerials, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Trim].Index == GetModSaveCarId(VehicleModType.Trim, X.SaveCarData)))
+			if (X.SaveVeh != Game.Player.Character.CurrentVehicle || changed || !(X.SaveVeh.Mods[VehicleModType.Spoilers].Index == GetModSaveCarId(VehicleModType.Spoilers, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.FrontBumper].Index == GetModSaveCarId(VehicleModType.FrontBumper, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.RearBumper].Index == GetModSaveCarId(VehicleModType.RearBumper, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.SideSkirt].Index == GetModSaveCarId(VehicleModType.SideSkirt, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Exhaust].Index == GetModSaveCarId(VehicleModType.Exhaust, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Frame].Index == GetModSaveCarId(VehicleModType.Frame, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Grille].Index == GetModSaveCarId(VehicleModType.Grille, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Hood].Index == GetModSaveCarId(VehicleModType.Hood, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Fender].Index == GetModSaveCarId(VehicleModType.Fender, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.RightFender].Index == GetModSaveCarId(VehicleModType.RightFender, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Roof].Index == GetModSaveCarId(VehicleModType.Roof, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Engine].Index == GetModSaveCarId(VehicleModType.Engine, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Brakes].Index == GetModSaveCarId(VehicleModType.Brakes, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Transmission].Index == GetModSaveCarId(VehicleModType.Transmission, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Horns].Index == GetModSaveCarId(VehicleModType.Horns, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Suspension].Index == GetModSaveCarId(VehicleModType.Suspension, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Armor].Index == GetModSaveCarId(VehicleModType.Armor, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.FrontWheel].Index == GetModSaveCarId(VehicleModType.FrontWheel, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.RearWheel].Index == GetModSaveCarId(VehicleModType.RearWheel, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.PlateHolder].Index == GetModSaveCarId(VehicleModType.PlateHolder, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.VanityPlates].Index == GetModSaveCarId(VehicleModType.VanityPlates, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.TrimDesign].Index == GetModSaveCarId(VehicleModType.TrimDesign, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Ornaments].Index == GetModSaveCarId(VehicleModType.Ornaments, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Dashboard].Index == GetModSaveCarId(VehicleModType.Dashboard, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.DialDesign].Index == GetModSaveCarId(VehicleModType.DialDesign, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.DoorSpeakers].Index == GetModSaveCarId(VehicleModType.DoorSpeakers, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Seats].Index == GetModSaveCarId(VehicleModType.Seats, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.SteeringWheels].Index == GetModSaveCarId(VehicleModType.SteeringWheels, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.ColumnShifterLevers].Index == GetModSaveCarId(VehicleModType.ColumnShifterLevers, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Plaques].Index == GetModSaveCarId(VehicleModType.Plaques, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Speakers].Index == GetModSaveCarId(VehicleModType.Speakers, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Trunk].Index == GetModSaveCarId(VehicleModType.Trunk, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Hydraulics].Index == GetModSaveCarId(VehicleModType.Hydraulics, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.EngineBlock].Index == GetModSaveCarId(VehicleModType.EngineBlock, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.AirFilter].Index == GetModSaveCarId(VehicleModType.AirFilter, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Struts].Index == GetModSaveCarId(VehicleModType.Struts, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.ArchCover].Index == GetModSaveCarId(VehicleModType.ArchCover, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Aerials].Index == GetModSaveCarId(VehicleModType.Aerials, X.SaveCarData)) || !(X.SaveVeh.Mods[VehicleModType.Trim].Index == GetModSaveCarId(VehicleModType.Trim, X.SaveCarData)))
 			{
-				flag = true;
+				changed = true;
 			}
-			return flag;
+			return changed;
 		}
 
 		/// <summary>
@@ -1383,7 +1379,7 @@ namespace PersistantRides
 							Function.Call(Hash.SET_FOCUS_POS_AND_VEL, V.MarkedPoint.X, V.MarkedPoint.Y, j, 0f, 0f, 0f);
 							continue;
 						}
-						if (!(V.MarkedPoint.Z == 0f))
+						if (V.MarkedPoint.Z != 0f)
 						{
 							break;
 						}
@@ -1813,73 +1809,73 @@ namespace PersistantRides
 				}
 				if (savedVehicles.CanSaveLastVehicle && savedVehicles.SaveVeh != null)
 				{
-					bool flag = false;
+					bool changed = false;
 					if (savedVehicles.SaveVeh.Mods[VehicleToggleModType.Turbo].IsInstalled != savedVehicles.SaveCarData.TurboActive)
 					{
-						flag = true;
+						changed = true;
 					}
 					if (savedVehicles.SaveVeh.Mods[VehicleToggleModType.XenonHeadlights].IsInstalled != savedVehicles.SaveCarData.HasXenonLights)
 					{
-						flag = true;
+						changed = true;
 					}
 					if (Function.Call<int>(Hash.GET_VEHICLE_XENON_LIGHT_COLOR_INDEX, savedVehicles.SaveVeh) != savedVehicles.SaveCarData.LightColor)
 					{
-						flag = true;
+						changed = true;
 					}
 					if (savedVehicles.SaveVeh.Mods.IsNeonLightsOn(VehicleNeonLight.Right) != savedVehicles.SaveCarData.RightNeonOn)
 					{
-						flag = true;
+						changed = true;
 					}
 					if (savedVehicles.SaveVeh.Mods.IsNeonLightsOn(VehicleNeonLight.Left) != savedVehicles.SaveCarData.LeftNeonOn)
 					{
-						flag = true;
+						changed = true;
 					}
 					if (savedVehicles.SaveVeh.Mods.IsNeonLightsOn(VehicleNeonLight.Back) != savedVehicles.SaveCarData.BackNeonOn)
 					{
-						flag = true;
+						changed = true;
 					}
 					if (savedVehicles.SaveVeh.Mods.IsNeonLightsOn(VehicleNeonLight.Front) != savedVehicles.SaveCarData.FrontNeonOn)
 					{
-						flag = true;
+						changed = true;
 					}
 					if (savedVehicles.SaveVeh.Mods.NeonLightsColor != savedVehicles.SaveCarData.NeonColour)
 					{
-						flag = true;
+						changed = true;
 					}
 					if (savedVehicles.SaveVeh.Mods.PrimaryColor != savedVehicles.SaveCarData.PrimaryColor)
 					{
-						flag = true;
+						changed = true;
 					}
 					if (savedVehicles.SaveVeh.Mods.PearlescentColor != savedVehicles.SaveCarData.PearlCent)
 					{
-						flag = true;
+						changed = true;
 					}
 					if (savedVehicles.SaveVeh.Mods.SecondaryColor != savedVehicles.SaveCarData.SecondaryColor)
 					{
-						flag = true;
+						changed = true;
 					}
 					if (savedVehicles.SaveVeh.Mods.DashboardColor != savedVehicles.SaveCarData.DashBoardColour)
 					{
-						flag = true;
+						changed = true;
 					}
 					if (savedVehicles.SaveVeh.Mods.TrimColor != savedVehicles.SaveCarData.TrimColor)
 					{
-						flag = true;
+						changed = true;
 					}
 					if (savedVehicles.SaveVeh.Mods.RimColor != savedVehicles.SaveCarData.Wheelcolour)
 					{
-						flag = true;
+						changed = true;
 					}
-					// Mod slot 23 is the front wheel slot; its variation flag says whether custom
+					// Mod slot 23 is the front wheel slot; its variation changed says whether custom
 					// tyres are fitted.
 					if (Function.Call<bool>(Hash.GET_VEHICLE_MOD_VARIATION, savedVehicles.SaveVeh, 23) != savedVehicles.SaveCarData.CustomTiresOn)
 					{
-						flag = true;
+						changed = true;
 					}
 					// Saves when the player has left this car (SaveVeh is no longer
 					// CurrentVehicle) or when any colour, toggle or mod index differs from the
 					// stored data. The exit case is what records where the car was parked.
-					if (savedVehicles.SaveVeh != Game.Player.Character.CurrentVehicle || flag || !(savedVehicles.SaveVeh.Mods[VehicleModType.Spoilers].Index == GetModSaveCarId(VehicleModType.Spoilers, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.FrontBumper].Index == GetModSaveCarId(VehicleModType.FrontBumper, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.RearBumper].Index == GetModSaveCarId(VehicleModType.RearBumper, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.SideSkirt].Index == GetModSaveCarId(VehicleModType.SideSkirt, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Exhaust].Index == GetModSaveCarId(VehicleModType.Exhaust, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Frame].Index == GetModSaveCarId(VehicleModType.Frame, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Grille].Index == GetModSaveCarId(VehicleModType.Grille, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Hood].Index == GetModSaveCarId(VehicleModType.Hood, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Fender].Index == GetModSaveCarId(VehicleModType.Fender, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.RightFender].Index == GetModSaveCarId(VehicleModType.RightFender, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Roof].Index == GetModSaveCarId(VehicleModType.Roof, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Engine].Index == GetModSaveCarId(VehicleModType.Engine, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Brakes].Index == GetModSaveCarId(VehicleModType.Brakes, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Transmission].Index == GetModSaveCarId(VehicleModType.Transmission, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Horns].Index == GetModSaveCarId(VehicleModType.Horns, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Suspension].Index == GetModSaveCarId(VehicleModType.Suspension, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Armor].Index == GetModSaveCarId(VehicleModType.Armor, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.FrontWheel].Index == GetModSaveCarId(VehicleModType.FrontWheel, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.RearWheel].Index == GetModSaveCarId(VehicleModType.RearWheel, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.PlateHolder].Index == GetModSaveCarId(VehicleModType.PlateHolder, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.VanityPlates].Index == GetModSaveCarId(VehicleModType.VanityPlates, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.TrimDesign].Index == GetModSaveCarId(VehicleModType.TrimDesign, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Ornaments].Index == GetModSaveCarId(VehicleModType.Ornaments, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Dashboard].Index == GetModSaveCarId(VehicleModType.Dashboard, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.DialDesign].Index == GetModSaveCarId(VehicleModType.DialDesign, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.DoorSpeakers].Index == GetModSaveCarId(VehicleModType.DoorSpeakers, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Seats].Index == GetModSaveCarId(VehicleModType.Seats, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.SteeringWheels].Index == GetModSaveCarId(VehicleModType.SteeringWheels, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.ColumnShifterLevers].Index == GetModSaveCarId(VehicleModType.ColumnShifterLevers, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Plaques].Index == GetModSaveCarId(VehicleModType.Plaques, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Speakers].Index == GetModSaveCarId(VehicleModType.Speakers, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Trunk].Index == GetModSaveCarId(VehicleModType.Trunk, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Hydraulics].Index == GetModSaveCarId(VehicleModType.Hydraulics, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.EngineBlock].Index == GetModSaveCarId(VehicleModType.EngineBlock, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.AirFilter].Index == GetModSaveCarId(VehicleModType.AirFilter, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Struts].Index == GetModSaveCarId(VehicleModType.Struts, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.ArchCover].Index == GetModSaveCarId(VehicleModType.ArchCover, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Aerials].Index == GetModSaveCarId(VehicleModType.Aerials, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Trim].Index == GetModSaveCarId(VehicleModType.Trim, savedVehicles.SaveCarData)))
+					if (savedVehicles.SaveVeh != Game.Player.Character.CurrentVehicle || changed || !(savedVehicles.SaveVeh.Mods[VehicleModType.Spoilers].Index == GetModSaveCarId(VehicleModType.Spoilers, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.FrontBumper].Index == GetModSaveCarId(VehicleModType.FrontBumper, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.RearBumper].Index == GetModSaveCarId(VehicleModType.RearBumper, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.SideSkirt].Index == GetModSaveCarId(VehicleModType.SideSkirt, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Exhaust].Index == GetModSaveCarId(VehicleModType.Exhaust, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Frame].Index == GetModSaveCarId(VehicleModType.Frame, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Grille].Index == GetModSaveCarId(VehicleModType.Grille, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Hood].Index == GetModSaveCarId(VehicleModType.Hood, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Fender].Index == GetModSaveCarId(VehicleModType.Fender, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.RightFender].Index == GetModSaveCarId(VehicleModType.RightFender, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Roof].Index == GetModSaveCarId(VehicleModType.Roof, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Engine].Index == GetModSaveCarId(VehicleModType.Engine, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Brakes].Index == GetModSaveCarId(VehicleModType.Brakes, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Transmission].Index == GetModSaveCarId(VehicleModType.Transmission, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Horns].Index == GetModSaveCarId(VehicleModType.Horns, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Suspension].Index == GetModSaveCarId(VehicleModType.Suspension, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Armor].Index == GetModSaveCarId(VehicleModType.Armor, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.FrontWheel].Index == GetModSaveCarId(VehicleModType.FrontWheel, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.RearWheel].Index == GetModSaveCarId(VehicleModType.RearWheel, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.PlateHolder].Index == GetModSaveCarId(VehicleModType.PlateHolder, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.VanityPlates].Index == GetModSaveCarId(VehicleModType.VanityPlates, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.TrimDesign].Index == GetModSaveCarId(VehicleModType.TrimDesign, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Ornaments].Index == GetModSaveCarId(VehicleModType.Ornaments, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Dashboard].Index == GetModSaveCarId(VehicleModType.Dashboard, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.DialDesign].Index == GetModSaveCarId(VehicleModType.DialDesign, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.DoorSpeakers].Index == GetModSaveCarId(VehicleModType.DoorSpeakers, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Seats].Index == GetModSaveCarId(VehicleModType.Seats, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.SteeringWheels].Index == GetModSaveCarId(VehicleModType.SteeringWheels, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.ColumnShifterLevers].Index == GetModSaveCarId(VehicleModType.ColumnShifterLevers, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Plaques].Index == GetModSaveCarId(VehicleModType.Plaques, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Speakers].Index == GetModSaveCarId(VehicleModType.Speakers, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Trunk].Index == GetModSaveCarId(VehicleModType.Trunk, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Hydraulics].Index == GetModSaveCarId(VehicleModType.Hydraulics, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.EngineBlock].Index == GetModSaveCarId(VehicleModType.EngineBlock, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.AirFilter].Index == GetModSaveCarId(VehicleModType.AirFilter, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Struts].Index == GetModSaveCarId(VehicleModType.Struts, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.ArchCover].Index == GetModSaveCarId(VehicleModType.ArchCover, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Aerials].Index == GetModSaveCarId(VehicleModType.Aerials, savedVehicles.SaveCarData)) || !(savedVehicles.SaveVeh.Mods[VehicleModType.Trim].Index == GetModSaveCarId(VehicleModType.Trim, savedVehicles.SaveCarData)))
 					{
 						// This branch is only reached with CanSaveLastVehicle already true, so the
 						// check never skips here.
@@ -1887,7 +1883,6 @@ namespace PersistantRides
 						{
 							continue;
 						}
-						flag = false;
 						savedVehicles.Position = savedVehicles.SaveVeh.Position;
 						savedVehicles.Heading = savedVehicles.SaveVeh.Heading;
 						if (!OnlySaveVehicleModTypesInLSC || InVehicleCustomizationInterior)
@@ -1926,7 +1921,7 @@ namespace PersistantRides
 					// Spawns the stored car only once per approach (CreatedSavedVehBool) and never
 					// while a delivery owns SaveVeh. It also skips spawning while the player sits
 					// in this entry's own car, which would otherwise be duplicated.
-					if (!savedVehicles.CreatedSavedVehBool && !savedVehicles.MechanicDeliveringVehicle && ((Game.Player.Character.CurrentVehicle != null && !(Game.Player.Character.CurrentVehicle == savedVehicles.SaveVeh)) || Game.Player.Character.CurrentVehicle == null))
+					if (!savedVehicles.CreatedSavedVehBool && !savedVehicles.MechanicDeliveringVehicle && ((Game.Player.Character.CurrentVehicle != null && Game.Player.Character.CurrentVehicle != savedVehicles.SaveVeh) || Game.Player.Character.CurrentVehicle == null))
 					{
 						savedVehicles.CreatedSavedVehBool = true;
 						savedVehicles.CreateSavedVeh();
@@ -2208,7 +2203,7 @@ namespace PersistantRides
 				}
 				// Everything below dereferences SaveVeh and assumes the car was spawned, so
 				// entries that are despawned or failed to load stop here.
-				if (!savedVehicles.CreatedSavedVehBool || !(savedVehicles.SaveVeh != null))
+				if (!savedVehicles.CreatedSavedVehBool || savedVehicles.SaveVeh == null)
 				{
 					continue;
 				}
