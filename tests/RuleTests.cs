@@ -9,7 +9,7 @@ using SavedVehicle = PersistantRides.PersistentRideScript.SavedVehicle;
 namespace PersistentRides.Tests
 {
 	/// <summary>
-	/// The rules, branches and error paths that the jobs rest on.
+	/// The rules, branches and error paths that the script's features rest on.
 	/// </summary>
 	public class RuleTests : GameTest
 	{

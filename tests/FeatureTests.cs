@@ -7,9 +7,9 @@ using Xunit;
 namespace PersistentRides.Tests
 {
 	/// <summary>
-	/// One test a job of the script, from its start.
+	/// One test for each thing the script does, from its start.
 	/// </summary>
-	public class JobTests : GameTest
+	public class FeatureTests : GameTest
 	{
 		[Fact]
 		public void Start_ReadsTheSettings_AndEachRideFileBecomesABlipAndASubmenu()
