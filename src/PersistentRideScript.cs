@@ -89,7 +89,7 @@ namespace PersistantRides
 
 		public bool InVehicleCustomizationInterior = false;
 
-		public int ShowPopupDelay2;
+		public int ShowPopupDelay;
 
 		public int LastVehicleCheckDelay;
 
@@ -1593,7 +1593,7 @@ namespace PersistantRides
 						InVehicleCustomizationInterior = true;
 					}
 				}
-				if (AleartedCustomization && Game.GameTime < ShowPopupDelay2)
+				if (AleartedCustomization && Game.GameTime < ShowPopupDelay)
 				{
 					if (NearestCustomization == LosSantosCustoms1 || NearestCustomization == LosSantosCustoms2 || NearestCustomization == LosSantosCustoms3 || NearestCustomization == LosSantosCustoms4 || NearestCustomization == LosSantosCustoms5)
 					{
@@ -1626,7 +1626,7 @@ namespace PersistantRides
 					// units away.
 					if (!AleartedCustomization && World.GetDistance(Game.Player.Character.Position, NearestCustomization) < 100f)
 					{
-						ShowPopupDelay2 = Game.GameTime + 15000;
+						ShowPopupDelay = Game.GameTime + 15000;
 						AleartedCustomization = true;
 					}
 					if (AleartedCustomization && World.GetDistance(Game.Player.Character.Position, NearestCustomization) > 100f)
@@ -2429,14 +2429,14 @@ namespace PersistantRides
 			/// a second attempt for results near the origin. A failed parse leaves (0,0,0), which
 			/// puts the blip and spawn at the world origin.
 			/// </summary>
-			public Vector3 ToVector3(string Name)
+			public Vector3 ToVector3(string PositionText)
 			{
 				Vector3 result = new Vector3(0f, 0f, 0f);
 				string[] separator = new string[3] { "X:", "Y:", "Z:" };
-				string[] array = Name.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+				string[] parts = PositionText.Split(separator, StringSplitOptions.RemoveEmptyEntries);
 				try
 				{
-					result = new Vector3(float.Parse(array[0], CultureInfo.InvariantCulture), float.Parse(array[1], CultureInfo.InvariantCulture), float.Parse(array[2], CultureInfo.InvariantCulture));
+					result = new Vector3(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture));
 				}
 				catch (Exception)
 				{
@@ -2445,7 +2445,7 @@ namespace PersistantRides
 				{
 					try
 					{
-						result = new Vector3(int.Parse(array[0]), int.Parse(array[1]), int.Parse(array[2]));
+						result = new Vector3(int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2]));
 					}
 					catch (Exception)
 					{
@@ -2604,7 +2604,7 @@ namespace PersistantRides
 			/// Snapshot-only constructor. It writes no file and creates no blip, and the int
 			/// argument only selects this overload.
 			/// </summary>
-			public SavedVehicle(Vehicle V, Vector3 Pos, float H, int unk)
+			public SavedVehicle(Vehicle V, Vector3 Pos, float H, int snapshotOnly)
 			{
 				SaveVeh = V;
 				CreatedSavedVehBool = true;
